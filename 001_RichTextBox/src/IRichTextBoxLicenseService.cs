@@ -1,0 +1,8 @@
+namespace RichTextBox;
+
+public interface IRichTextBoxLicenseService
+{
+    RichTextBoxLicenseStatus Current { get; }
+
+    void EnsureLicensed();
+}
