@@ -4,6 +4,8 @@ using Microsoft.AspNetCore.Html;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Mvc.ViewFeatures;
 using Microsoft.AspNetCore.Razor.TagHelpers;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
 using RichTextBox;
 
 #pragma warning disable CS8618
@@ -141,10 +143,76 @@ public sealed class RichTextBoxTagHelper : TagHelper
     [HtmlAttributeName("html-templates-json")]
     public string? HtmlTemplatesJson { get; set; }
 
+    [HtmlAttributeName("enable-mobile-toolbar")]
+    public bool? EnableMobileToolbar { get; set; }
+
+    [HtmlAttributeName("enable-ai-toolkit")]
+    public bool? EnableAiToolkit { get; set; }
+
+    [HtmlAttributeName("enable-slash-commands")]
+    public bool? EnableSlashCommands { get; set; }
+
     [HtmlAttributeName("class")]
     public string? CssClass { get; set; }
 
     [ViewContext]
     [HtmlAttributeNotBound]
     public ViewContext ViewContext { get; set; } = default!;
+
+    private static readonly JsonSerializerOptions ConfigJsonOptions = new(JsonSerializerDefaults.Web)
+    {
+        DefaultIgnoreCondition = System.Text.Json.Serialization.JsonIgnoreCondition.WhenWritingNull
+    };
+
+    public override void Process(TagHelperContext context, TagHelperOutput output)
+    {
+        var options = ViewContext.HttpContext.RequestServices.GetRequiredService<IOptions<RichTextBoxOptions>>().Value;
+        var forName = For is null ? null : ViewContext.ViewData.TemplateInfo.GetFullHtmlFieldName(For.Name);
+        var mobile = EnableMobileToolbar == true;
+
+        output.TagName = "div";
+        output.TagMode = TagMode.StartTagAndEndTag;
+        output.Attributes.SetAttribute("id", Id ?? (forName is null ? "richtextbox-" + context.UniqueId : TagBuilder.CreateSanitizedId(forName, "_")));
+        output.Attributes.SetAttribute("class", string.Join(' ', new[] { "richtextbox", CssClass, mobile ? "rte-mobile" : null }.Where(c => !string.IsNullOrWhiteSpace(c))));
+
+        if (Width is not null || Height is not null)
+            output.Attributes.SetAttribute("style", (Width is null ? "" : $"width:{Width};") + (Height is null ? "" : $"height:{Height};"));
+
+        output.Attributes.SetAttribute("data-config", JsonSerializer.Serialize(new
+        {
+            Toolbar, ToolbarMobile, Skin, Width, Height, ReadOnly, ResizeMode, PasteMode, EnableContextMenu, ContextMenuMode,
+            EnterKeyTag, UrlType, ShowTagList, ShowStatistics, ContentCssUrl, ContentCssText, PreviewCssUrl,
+            EditorBodyCssClass, EditorBodyCssText, MaxHtmlLength, MaxTextLength, AutoSave, AutoSaveKey, AutoSaveDelay,
+            ImageItemsJson = ParseJson(ImageItemsJson),
+            GalleryImagesJson = ParseJson(GalleryImagesJson),
+            HtmlTemplatesJson = ParseJson(HtmlTemplatesJson),
+            EnableMobileToolbar, EnableAiToolkit, EnableSlashCommands,
+            options.UploadEndpoint,
+            GalleryEndpoint = options.GalleryEndpoint ?? options.UploadEndpoint.TrimEnd('/') + "/gallery"
+        }, ConfigJsonOptions));
+
+        var field = new TagBuilder("textarea");
+        if ((Name ?? forName) is { } name)
+            field.Attributes["name"] = name;
+        if (ReadOnly == true)
+            field.Attributes["readonly"] = "readonly";
+
+        switch (Html ?? For?.Model ?? context.AllAttributes["initial-content"]?.Value)
+        {
+            case IHtmlContent html:
+                field.InnerHtml.AppendHtml(html);
+                break;
+            case { } value:
+                field.InnerHtml.Append($"{value}");
+                break;
+        }
+
+        output.Content.SetHtmlContent(field);
+
+        if (mobile)
+            output.PreElement.AppendHtml("<link rel=\"stylesheet\" href=\"/_content/RichTextBox/richtexteditor/rte_mobile.css\" />");
+    }
+
+    private static JsonElement? ParseJson(string? json)
+        => json is null ? null : JsonDocument.Parse(json).RootElement;
 }
