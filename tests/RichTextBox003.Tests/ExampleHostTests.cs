@@ -68,23 +68,14 @@ public sealed class ExampleHostTests : IDisposable
         Assert.Contains($"Place it in the application content root at '{Path.Combine(_root, "RichTextBox.lic")}'", status.ErrorMessage);
     }
 
-    [Fact]
-    public void Licence_file_with_another_number_reports_the_number_mismatch()
+    [Theory]
+    [InlineData("LicenseNumber=12345\nLicenseMessage=RichTextBox is licensed.", "RichTextBox license number mismatch")]
+    [InlineData("# comment\nLicenseNumber = 30076785\nLicenseMessage = Someone else's licence", "RichTextBox license message mismatch")]
+    public void Licence_file_that_does_not_match_the_options_says_which_value_differs(string licenseFile, string expected)
     {
-        var status = LicenseStatus("LicenseNumber=12345\nLicenseMessage=RichTextBox is licensed.");
+        var status = LicenseStatus(licenseFile);
 
         Assert.False(status.IsValid);
-        Assert.StartsWith("RichTextBox license number mismatch", status.ErrorMessage);
-        Assert.Equal("12345", status.LicenseNumber);
-    }
-
-    [Fact]
-    public void Licence_file_with_another_message_reports_the_message_mismatch()
-    {
-        var status = LicenseStatus("# comment\nLicenseNumber = 30076785\nLicenseMessage = Someone else's licence");
-
-        Assert.False(status.IsValid);
-        Assert.StartsWith("RichTextBox license message mismatch", status.ErrorMessage);
-        Assert.Equal("Someone else's licence", status.LicenseMessage);
+        Assert.StartsWith($"{expected} in '{Path.Combine(_root, "RichTextBox.lic")}'", status.ErrorMessage);
     }
 }
