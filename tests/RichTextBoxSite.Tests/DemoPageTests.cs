@@ -61,7 +61,7 @@ public sealed class DemoPageTests : IDisposable
         var html = await GetPageAsync("MinimalSetup");
 
         Assert.Contains("class=\"richtextbox\" style=\"height:300px;\"", html);
-        Assert.Contains("<textarea name=\"Body\">&lt;h3&gt;Getting Started with Your Blog&lt;/h3&gt;", html);
+        Assert.Contains("<textarea name=\"Body\" style=\"width:100%;height:100%;box-sizing:border-box;\">&lt;h3&gt;Getting Started with Your Blog&lt;/h3&gt;", html);
     }
 
     [Fact]
@@ -73,7 +73,7 @@ public sealed class DemoPageTests : IDisposable
         Assert.Contains("id=\"MobileEditor\" class=\"richtextbox rte-mobile\"", html);
         Assert.Contains("&quot;toolbar&quot;:&quot;full&quot;", html);
         Assert.Contains("&quot;enableMobileToolbar&quot;:true,&quot;enableAiToolkit&quot;:true,&quot;enableSlashCommands&quot;:true", html);
-        Assert.Contains("<textarea name=\"Body\">&lt;p&gt;Try me on a phone!", html);
+        Assert.Contains("<textarea name=\"Body\" style=\"width:100%;height:100%;box-sizing:border-box;\">&lt;p&gt;Try me on a phone!", html);
 
         var css = await _host.CreateClient().GetStringAsync("/_content/RichTextBox/richtexteditor/rte_mobile.css");
         Assert.Contains(".rte-mobile", css);
@@ -106,7 +106,7 @@ public sealed class DemoPageTests : IDisposable
         Assert.Equal("Post_Body", output.Attributes["id"].Value);
         using var writer = new StringWriter();
         output.Content.WriteTo(writer, HtmlEncoder.Default);
-        Assert.Equal("<textarea name=\"Post.Body\" readonly=\"readonly\">&lt;p&gt;Saved &amp; kept&lt;/p&gt;</textarea>", writer.ToString());
+        Assert.Equal("<textarea name=\"Post.Body\" readonly=\"readonly\" style=\"width:100%;height:100%;box-sizing:border-box;\">&lt;p&gt;Saved &amp; kept&lt;/p&gt;</textarea>", writer.ToString());
 
         var config = JsonDocument.Parse((string)output.Attributes["data-config"].Value).RootElement;
         Assert.Equal("Hero.jpg", config.GetProperty("galleryImagesJson")[0].GetProperty("name").GetString());

@@ -192,6 +192,7 @@ public sealed class RichTextBoxTagHelper : TagHelper
         }, ConfigJsonOptions));
 
         var field = new TagBuilder("textarea");
+        field.Attributes["style"] = "width:100%;height:100%;box-sizing:border-box;";
         if ((Name ?? forName) is { } name)
             field.Attributes["name"] = name;
         if (ReadOnly == true)
