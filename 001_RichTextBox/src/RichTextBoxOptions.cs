@@ -75,7 +75,7 @@ public sealed class RichTextBoxOptions
     /// </summary>
     public ISet<string> AllowedImageExtensions { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
     {
-        ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp", ".svg"
+        ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp"
     };
 
     /// <summary>

@@ -27,8 +27,7 @@ public sealed class RichTextBoxOptions
         ".jpeg",
         ".png",
         ".gif",
-        ".webp",
-        ".svg"
+        ".webp"
     };
     public ISet<string> AllowedFileExtensions { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
     {

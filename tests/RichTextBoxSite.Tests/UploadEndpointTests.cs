@@ -46,6 +46,7 @@ public sealed class UploadEndpointTests : IDisposable
         {
             (await UploadAsync("empty.png", []), "Image file is required."),
             (await UploadAsync("tool.exe", [1, 2, 3]), "Unsupported file extension: .exe"),
+            (await UploadAsync("drawing.svg", "<svg xmlns=\"http://www.w3.org/2000/svg\"/>"u8.ToArray()), "Unsupported file extension: .svg"),
             (await UploadAsync("big.png", new byte[SiteHost.MaxUploadBytes + 1]), $"Maximum allowed file size is {SiteHost.MaxUploadBytes} bytes.")
         };
 
