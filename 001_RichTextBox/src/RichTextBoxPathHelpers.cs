@@ -6,15 +6,15 @@ internal static class RichTextBoxPathHelpers
 {
     internal static string ResolveUploadRoot(IWebHostEnvironment environment, RichTextBoxOptions options)
         => options.UploadPhysicalPath
-           ?? Path.Combine(environment.WebRootPath, options.UploadWebPath.TrimStart('/'));
+           ?? Path.Combine(environment.WebRootPath ?? Path.Combine(environment.ContentRootPath, "wwwroot"), options.UploadWebPath.TrimStart('/'));
 
     internal static string ResolvePhysicalFolder(string uploadRoot, string folder)
         => string.IsNullOrWhiteSpace(folder)
             ? uploadRoot
-            : Path.Combine(uploadRoot, folder[0] == '/' ? folder[1..] : folder);
+            : Path.Join(uploadRoot, folder[0] == '/' ? folder[1..] : folder);
 
     internal static string BuildWebAssetPath(string uploadWebPath, string folder, string fileName)
-        => NormalizeWebPath(Path.Combine(uploadWebPath, folder, fileName));
+        => NormalizeWebPath(Path.Combine("/", uploadWebPath, folder, fileName));
 
     internal static string NormalizeFolderPath(string folder)
     {

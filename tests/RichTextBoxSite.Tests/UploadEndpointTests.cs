@@ -1,6 +1,10 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using RichTextBox;
 
 namespace RichTextBoxSite.Tests;
 
@@ -12,7 +16,7 @@ public sealed class UploadEndpointTests : IDisposable
 
     public void Dispose() => _host.Dispose();
 
-    private Task<HttpResponseMessage> UploadAsync(string fileName, byte[] bytes, string? folder = "pics", SiteHost? host = null)
+    private Task<HttpResponseMessage> UploadAsync(string fileName, byte[] bytes, string? folder = "pics", WebApplicationFactory<Program>? host = null)
     {
         var form = new MultipartFormDataContent { { new ByteArrayContent(bytes), "file", fileName } };
         if (folder is not null)
@@ -34,9 +38,23 @@ public sealed class UploadEndpointTests : IDisposable
         Assert.Equal("image", json.GetProperty("type").GetString());
         var storedFileName = json.GetProperty("storedFileName").GetString()!;
         Assert.StartsWith("My photo_", storedFileName);
-        Assert.Equal("uploads/richtextbox/pics/" + storedFileName, json.GetProperty("url").GetString());
+        Assert.Equal("/uploads/richtextbox/pics/" + storedFileName, json.GetProperty("url").GetString());
         Assert.Equal(Png, await File.ReadAllBytesAsync(Path.Combine(_host.Uploads, "pics", storedFileName)));
-        Assert.Equal(Png, await _host.CreateClient().GetByteArrayAsync("/" + json.GetProperty("url").GetString()));
+        Assert.Equal(Png, await _host.CreateClient().GetByteArrayAsync(json.GetProperty("url").GetString()));
+    }
+
+    [Fact]
+    public async Task Upload_without_a_wwwroot_folder_stores_under_the_content_roots_wwwroot()
+    {
+        using var host = _host.WithWebHostBuilder(builder => builder
+            .UseContentRoot(_host.Uploads)
+            .ConfigureServices(services => services.Configure<RichTextBoxOptions>(options => options.UploadPhysicalPath = null)));
+
+        var response = await UploadAsync("a.png", Png, host: host);
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        var url = (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("url").GetString()!;
+        Assert.Equal(Png, await File.ReadAllBytesAsync(Path.Combine(_host.Uploads, "wwwroot" + url)));
     }
 
     [Fact]
@@ -76,7 +94,7 @@ public sealed class UploadEndpointTests : IDisposable
         var pics = await GalleryAsync("?folder=pics");
         var image = Assert.Single(pics.GetProperty("items").EnumerateArray());
         Assert.Equal("image", image.GetProperty("type").GetString());
-        Assert.StartsWith("uploads/richtextbox/pics/a_", image.GetProperty("url").GetString());
+        Assert.StartsWith("/uploads/richtextbox/pics/a_", image.GetProperty("url").GetString());
 
         var escaped = await GalleryAsync("?folder=../..");
         Assert.Equal("", escaped.GetProperty("folder").GetString());
