@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 
 namespace RichTextBox;
@@ -14,9 +15,10 @@ public static class RichTextBoxEndpointRouteBuilderExtensions
     {
         ArgumentNullException.ThrowIfNull(endpoints);
 
-        var uploadPattern = pattern ?? "/api/richtextbox/upload";
+        var options = endpoints.ServiceProvider.GetRequiredService<IOptions<RichTextBoxOptions>>().Value;
+        var uploadPattern = pattern ?? options.UploadEndpoint;
 
-        var galleryPattern = uploadPattern.TrimEnd('/') + "/gallery";
+        var galleryPattern = options.GalleryEndpoint ?? uploadPattern.TrimEnd('/') + "/gallery";
 
         var uploadGroup       = endpoints.MapGroup(uploadPattern);
         var galleryGroup      = endpoints.MapGroup(galleryPattern);
