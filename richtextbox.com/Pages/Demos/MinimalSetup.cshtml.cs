@@ -3,7 +3,6 @@
 namespace richtextbox.com.Pages.Demos
 {
     using System;
-    using System.Text.Encodings.Web;
     using System.Threading.Tasks;
     using Microsoft.AspNetCore.Mvc;
     using Microsoft.AspNetCore.Mvc.Razor.Internal;
@@ -55,9 +54,7 @@ namespace richtextbox.com.Pages.Demos
             {
                 if (_scopeManager == null)
                 {
-                    _scopeManager = new TagHelperScopeManager(
-                        new Action<HtmlEncoder>(StartTagHelperWritingScope),
-                        new Func<TagHelperContent>(EndTagHelperWritingScope));
+                    _scopeManager = new TagHelperScopeManager(StartTagHelperWritingScope, EndTagHelperWritingScope);
                 }
                 return _scopeManager;
             }
@@ -82,7 +79,7 @@ namespace richtextbox.com.Pages.Demos
         {
             // This is null when PageContext has not been set. The cast is valid only when the
             // page's ViewData is typed to this page.
-            get { return (ViewDataDictionary<Pages_Demos_MinimalSetup>)(object)PageContext?.ViewData; }
+            get { return (ViewDataDictionary<Pages_Demos_MinimalSetup>)PageContext?.ViewData; }
         }
 
         public Pages_Demos_MinimalSetup Model
